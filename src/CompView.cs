@@ -201,10 +201,10 @@ namespace EqComp
 
         private void UpdateData()
         {
-            this.LPLOT();
             // Conversion to decimal throws if MAX lies outside the decimal range or is not a
-            // number.
+            // number. Set before LPLOT, whose automatic pick computes with it.
             this.AMPLITUDE.Value = (decimal)this.seisData.MAX;
+            this.LPLOT();
         }
 
         public void LPLOT()
