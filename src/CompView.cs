@@ -293,8 +293,9 @@ namespace EqComp
                     {
                         FileBase.SaveSingleByteRoot(FILE_PATH, this.timeseries.MiniSeed);
                     }
-                    catch (Exception e_) { Console.WriteLine("ERROR: " + e_); }
+                    catch (Exception e_) { Console.WriteLine("ERROR: " + e_); ERROR.POP("No se pudo exportar el sismograma: " + e_.Message); }
                 }
+                SD.Dispose();
             }
             else
             {
@@ -362,8 +363,10 @@ namespace EqComp
             this.RadioKM = (double)(this.PS_Seconds.Value * this.SecondPerKM.Value);
 
 
-            // The origin shown is the selection start shifted back by the P-S interval.
-            string TIMESTART = this.Origin.AddSeconds(-1 * (double)this.PS_Seconds.Value).ToString("yyyy/MM/dd HH:mm:ss") + " (UTC)";
+            // The origin shown is the selection start shifted back by the P-S interval. Until a pick
+            // or a selection sets it, Origin is DateTime.MinValue, which cannot be shifted back and
+            // is shown as it is.
+            string TIMESTART = (this.Origin == DateTime.MinValue ? this.Origin : this.Origin.AddSeconds(-1 * (double)this.PS_Seconds.Value)).ToString("yyyy/MM/dd HH:mm:ss") + " (UTC)";
             this.info.Label.Text = Texts.T_Result + ":\n" + Texts.T_Magnitude + ": " + Math.Round(this.Ml, 1) + " (Ml) / " + Math.Round(this.FMw, 1) + " (FMw)\n" + Texts.T_RKM + ": " + Math.Round(this.RadioKM, 1) + " Km\nFecha de Origen UTC: " + TIMESTART;
 
 

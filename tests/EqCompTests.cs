@@ -171,15 +171,19 @@ namespace EqComp.Tests
             app.AddStation(Find("IRISDMC", "CX", "PSGCX"), QUAKE, 120, "BHZ", "--");
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".mseed");
 
-            ClosingPopUps(() => RowButton(app.rows[0], "▼").PerformClick(), save =>
+            List<string> Export(string file) => ClosingPopUps(() => RowButton(app.rows[0], "▼").PerformClick(), save =>
             {
-                save.ActiveControl.Text = path;
+                if (save.Text == "Error") return false;
+                save.ActiveControl.Text = file;
                 ((Button)save.AcceptButton).PerformClick();
                 return true;
             });
 
+            Assert.DoesNotContain("Error", Export(path));
             Assert.Equal(app.rows[0].timeseries.MiniSeed, File.ReadAllBytes(path));
             File.Delete(path);
+            // A folder that does not exist cannot be written to, and the user is told so.
+            Assert.Contains("Error", Export(Path.Combine(path, "x.mseed")));
         }
 
         [Fact]
@@ -233,6 +237,10 @@ namespace EqComp.Tests
             Assert.Equal(0, row.plot.GetSelectionStart());
             Assert.Equal(0, row.plot.GetSelectionEnd());
             Assert.Equal(0m, row.PS_Seconds.Value);
+            // A P-S value entered by hand, then a new s/km, with no origin to shift back.
+            row.PS_Seconds.Value = 10;
+            row.SecondPerKM.Value = 7;
+            Assert.Contains("Radio: 70 Km", row.info.Label.Text);
         }
 
         [Fact]
