@@ -365,7 +365,7 @@ namespace EqComp
 
 
 
-        // Parámetros previous
+        // Parámetros previos
         public static string DATE = "";
         public static string NETWORK = "";
         public static string DATACENTER = "IRISDMC";

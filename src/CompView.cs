@@ -67,8 +67,7 @@ namespace EqComp
 
 
             Panel controlsPanel = new Panel();
-            // Works out to controlsWidth, 300 px.
-            controlsPanel.Width = this.panel.Width - (this.panel.Width - controlsWidth);
+            controlsPanel.Width = controlsWidth;
             controlsPanel.Height = 300;
             controlsPanel.Anchor = AnchorStyles.Top | AnchorStyles.Right;
             controlsPanel.BackColor = Style.SecondaryDarkColor;
@@ -111,7 +110,7 @@ namespace EqComp
             float DEFAULT_RANGE = 0;
             try
             {
-                // Default s/km range is 6 plus elevation/2000, so an elevation of "1000" gives
+                // Default km per second is 6 plus elevation/2000, so an elevation of "1000" gives
                 // 6.5. Elevation is parsed invariant first, then with the decimal separator
                 // swapped both ways; if all three attempts fail, the constructor throws.
                 DEFAULT_RANGE = 6 + (float.Parse(stationData.elevation, System.Globalization.CultureInfo.InvariantCulture) / 2000);
@@ -181,8 +180,8 @@ namespace EqComp
         internal void UpdateRealTime()
         {
 
-           // Fetches the latest DOWNLOAD_MIN minutes ending 3 h 10 min plus DOWNLOAD_MIN before
-           // now UTC: at 12:00 UTC the window starts at 08:45 and lasts 300 s.
+           // Fetches DOWNLOAD_MIN minutes that end 3 h 10 min before now UTC: at 12:00 UTC the
+           // window starts at 08:45 and lasts 300 s.
            int DOWNLOAD_MIN = 5;
             
 
@@ -229,14 +228,14 @@ namespace EqComp
                 try
                 {
                     float A = (float)Math.Abs(this.seisData.data[i]);
-                    float B = (float)Math.Abs(this.seisData.data[(i + 2)]);
+                    float B = (float)Math.Abs(this.seisData.data[i + 2]);
                     if (i < 100 && A > MAX_AMP_BASE)
                     {
-                        MAX_AMP_BASE = (float)Math.Abs(this.seisData.data[i]);
+                        MAX_AMP_BASE = A;
                     }
 
                     // The i > INDEX_0 and INDEX_0 == 0 tests let only the first crossing be taken.
-                    if (A >= MAX_AMP_BASE * 10 && B >= MAX_AMP_BASE * 10 && INDEX_0 == 0 && i > 100 & i > INDEX_0)
+                    if (A >= MAX_AMP_BASE * 10 && B >= MAX_AMP_BASE * 10 && INDEX_0 == 0 && i > 100 && i > INDEX_0)
                     {
                         INDEX_0 = i;
                         FAMP = A;
@@ -244,7 +243,8 @@ namespace EqComp
 
 
                     // INDEX_1 is the first sample at least 100 beyond INDEX_0 where both i and i+2
-                    // exceed 4× FAMP. With noise 10, INDEX_0 needs ≥100 and INDEX_1 >400.
+                    // exceed 4× FAMP. With a noise level of 10, INDEX_0 needs samples of at least 100
+                    // and INDEX_1 of at least 400.
                     if (A >= FAMP * 4 && B > FAMP * 4 && INDEX_1 == 0 && i > INDEX_0 + 100 && INDEX_0 != 0 && i > INDEX_1)
                     {
                         INDEX_1 = i;
