@@ -18,7 +18,7 @@ namespace EqComp
         public Plot plot;
         public NumericUpDown PS_Seconds;
         public NumericUpDown AMPLITUDE;
-        public NumericUpDown SecondPerKM;
+        public NumericUpDown KMPerSecond;
         public NumericUpDown FC;
 
         public SeisData seisData;
@@ -107,23 +107,23 @@ namespace EqComp
             ValueControl VC = new ValueControl(Texts.T_PS_Seconds, 0, true, controlsPanel, new System.Drawing.Point(10, 30));
 
 
-            float DEFAULT_RANGE = 0;
+            float DEFAULT_KM_PER_SECOND = 0;
             try
             {
                 // Default km per second is 6 plus elevation/2000, so an elevation of "1000" gives
                 // 6.5. Elevation is parsed invariant first, then with the decimal separator
                 // swapped both ways; if all three attempts fail, the constructor throws.
-                DEFAULT_RANGE = 6 + (float.Parse(stationData.elevation, System.Globalization.CultureInfo.InvariantCulture) / 2000);
+                DEFAULT_KM_PER_SECOND = 6 + (float.Parse(stationData.elevation, System.Globalization.CultureInfo.InvariantCulture) / 2000);
             }
             catch
             {
                 try
                 {
-                    DEFAULT_RANGE = 6 + (float.Parse(stationData.elevation.Replace(".", ",")) / 2000);
+                    DEFAULT_KM_PER_SECOND = 6 + (float.Parse(stationData.elevation.Replace(".", ",")) / 2000);
                 }
                 catch
                 {
-                    DEFAULT_RANGE = 6 + (float.Parse(stationData.elevation.Replace(",", ".")) / 2000);
+                    DEFAULT_KM_PER_SECOND = 6 + (float.Parse(stationData.elevation.Replace(",", ".")) / 2000);
                 }
             }
 
@@ -134,12 +134,12 @@ namespace EqComp
             ValueControl VC2 = new ValueControl(Texts.T_Amplitude, 0, true, controlsPanel, new System.Drawing.Point(10, this.PS_Seconds.Location.Y + this.PS_Seconds.Height + 15));
             this.AMPLITUDE = VC2.numericUpDown;
 
-            ValueControl VC3 = new ValueControl(Texts.T_SecondPerKM, DEFAULT_RANGE, true, controlsPanel, new System.Drawing.Point(10, this.AMPLITUDE.Location.Y + this.AMPLITUDE.Height + 15));
-            this.SecondPerKM = VC3.numericUpDown;
-            VC3.numericUpDown.ValueChanged += this.USecondPerKM;
+            ValueControl KM_PER_SECOND_INFO = new ValueControl(Texts.T_KMPerSecond, DEFAULT_KM_PER_SECOND, true, controlsPanel, new System.Drawing.Point(10, this.AMPLITUDE.Location.Y + this.AMPLITUDE.Height + 15));
+            this.KMPerSecond = KM_PER_SECOND_INFO.numericUpDown;
+            KM_PER_SECOND_INFO.numericUpDown.ValueChanged += this.UKMPerSecond;
 
 
-            this.info = new ValueControl("", 0, false, controlsPanel, new System.Drawing.Point(5, this.SecondPerKM.Location.Y + this.SecondPerKM.Height + 20), true);
+            this.info = new ValueControl("", 0, false, controlsPanel, new System.Drawing.Point(5, this.KMPerSecond.Location.Y + this.KMPerSecond.Height + 20), true);
 
 
             this.PS_Seconds.GotFocus += this.FCS;
@@ -153,7 +153,7 @@ namespace EqComp
             parent.Controls.Add(this.panel);
 
 
-            // OrderPosY runs Compute, which reads AMPLITUDE, PS_Seconds and SecondPerKM, so it has
+            // OrderPosY runs Compute, which reads AMPLITUDE, PS_Seconds and KMPerSecond, so it has
             // to come after all three controls exist.
             this.OrderPosY(posY);
 
@@ -303,7 +303,7 @@ namespace EqComp
             }
         }
 
-        private void USecondPerKM(object sender, EventArgs e)
+        private void UKMPerSecond(object sender, EventArgs e)
         {
             this.Compute();
         }
@@ -360,7 +360,7 @@ namespace EqComp
 
 
             // RADIO
-            this.RadioKM = (double)(this.PS_Seconds.Value * this.SecondPerKM.Value);
+            this.RadioKM = (double)(this.PS_Seconds.Value * this.KMPerSecond.Value);
 
 
             // The origin shown is the selection start shifted back by the P-S interval. Until a pick

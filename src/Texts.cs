@@ -4,7 +4,7 @@ namespace EqComp
     {
         public static string T_PS_Seconds = "Segundos P-S:";
         public static string T_Amplitude = "Amplitud:";
-        public static string T_SecondPerKM = "Km por segundo P-S:";
+        public static string T_KMPerSecond = "Km por segundo P-S:";
         public static string T_Result = "Resultado";
         public static string T_Magnitude = "Magnitud";
         public static string T_RKM = "Radio";

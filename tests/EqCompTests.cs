@@ -237,9 +237,9 @@ namespace EqComp.Tests
             Assert.Equal(0, row.plot.GetSelectionStart());
             Assert.Equal(0, row.plot.GetSelectionEnd());
             Assert.Equal(0m, row.PS_Seconds.Value);
-            // A P-S value entered by hand, then a new s/km, with no origin to shift back.
+            // A P-S value entered by hand, then a new km per second, with no origin to shift back.
             row.PS_Seconds.Value = 10;
-            row.SecondPerKM.Value = 7;
+            row.KMPerSecond.Value = 7;
             Assert.Contains("Radio: 70 Km", row.info.Label.Text);
         }
 
