@@ -19,7 +19,7 @@ namespace EqComp
         public NumericUpDown PS_Seconds;
         public NumericUpDown AMPLITUDE;
         public NumericUpDown KMPerSecond;
-        public NumericUpDown FC;
+        public NumericUpDown FocusedControl;
 
         public SeisData seisData;
 
@@ -104,7 +104,7 @@ namespace EqComp
             controlsPanel.Controls.Add(EXPORT_BUT);
 
             ValueControl TITLE_INFO = new ValueControl(StationTitle, 0, false, controlsPanel, new System.Drawing.Point(5, 5), true);
-            ValueControl VC = new ValueControl(Texts.T_PS_Seconds, 0, true, controlsPanel, new System.Drawing.Point(10, 30));
+            ValueControl PS_INFO = new ValueControl(Texts.T_PS_Seconds, 0, true, controlsPanel, new System.Drawing.Point(10, 30));
 
 
             float DEFAULT_KM_PER_SECOND = 0;
@@ -130,9 +130,9 @@ namespace EqComp
 
 
 
-            this.PS_Seconds = VC.numericUpDown;
-            ValueControl VC2 = new ValueControl(Texts.T_Amplitude, 0, true, controlsPanel, new System.Drawing.Point(10, this.PS_Seconds.Location.Y + this.PS_Seconds.Height + 15));
-            this.AMPLITUDE = VC2.numericUpDown;
+            this.PS_Seconds = PS_INFO.numericUpDown;
+            ValueControl AMPLITUDE_INFO = new ValueControl(Texts.T_Amplitude, 0, true, controlsPanel, new System.Drawing.Point(10, this.PS_Seconds.Location.Y + this.PS_Seconds.Height + 15));
+            this.AMPLITUDE = AMPLITUDE_INFO.numericUpDown;
 
             ValueControl KM_PER_SECOND_INFO = new ValueControl(Texts.T_KMPerSecond, DEFAULT_KM_PER_SECOND, true, controlsPanel, new System.Drawing.Point(10, this.AMPLITUDE.Location.Y + this.AMPLITUDE.Height + 15));
             this.KMPerSecond = KM_PER_SECOND_INFO.numericUpDown;
@@ -142,11 +142,11 @@ namespace EqComp
             this.info = new ValueControl("", 0, false, controlsPanel, new System.Drawing.Point(5, this.KMPerSecond.Location.Y + this.KMPerSecond.Height + 20), true);
 
 
-            this.PS_Seconds.GotFocus += this.FCS;
-            this.PS_Seconds.Click += this.FCS;
-            // FC starts on the P-S control and is repointed by FCS whenever that control is
-            // focused or clicked; PlotSelection writes the selected time span into FC.
-            this.FC = this.PS_Seconds;
+            this.PS_Seconds.GotFocus += this.SetFocusedControl;
+            this.PS_Seconds.Click += this.SetFocusedControl;
+            // FocusedControl starts on the P-S control and is repointed by SetFocusedControl whenever
+            // that control is focused or clicked; PlotSelection writes the selected time span into it.
+            this.FocusedControl = this.PS_Seconds;
             
             this.panel.Controls.Add(controlsPanel);
             controlsPanel.Location = new System.Drawing.Point(this.panel.Width - controlsWidth, 0);
@@ -327,9 +327,9 @@ namespace EqComp
 
 
 
-        private void FCS(Object sender, EventArgs e)
+        private void SetFocusedControl(Object sender, EventArgs e)
         {
-            this.FC = (NumericUpDown)sender;
+            this.FocusedControl = (NumericUpDown)sender;
         }
 
         private void PlotSelection(object sender, MouseEventArgs e)
@@ -338,11 +338,11 @@ namespace EqComp
             // sample range.
             this.Origin = this.seisData.times[this.plot.GetSelectionStart()];
 
-            DateTime DT2 = this.seisData.times[this.plot.GetSelectionEnd()];
+            DateTime END_TIME = this.seisData.times[this.plot.GetSelectionEnd()];
 
-            if (this.FC != null)
+            if (this.FocusedControl != null)
             {
-                this.FC.Value = (decimal)Methods.TimeDiff(this.Origin, DT2);
+                this.FocusedControl.Value = (decimal)Methods.TimeDiff(this.Origin, END_TIME);
             }
             this.Compute();
         }
